@@ -1,0 +1,6 @@
+namespace GalviRex.Core
+{
+    public abstract class ViewModel : ObservableObject
+    {
+    }
+}
