@@ -26,9 +26,9 @@ namespace GalviRex
             services.AddTransient<TransactionViewModel>();
             services.AddTransient<ExitAlarmViewModel>();
             services.AddTransient<TwsViewModel>();
-            var provider = services.BuildServiceProvider();
+            var serviceProvider = services.BuildServiceProvider();
 
-            new MainWindow { DataContext = provider.GetRequiredService<MainViewModel>() }.Show();
+            new MainWindow { DataContext = serviceProvider.GetRequiredService<MainViewModel>() }.Show();
         }
     }
 }
