@@ -129,8 +129,8 @@ namespace GalviRex.ViewModels
                 try
                 {
                     var response = await client.PostAsync(loginUrl, content);
-                    // A non-success status code shows no message to the user. Only a success
-                    // response whose status is not "success" reaches the failure box below.
+                    // A non-success status code and a status other than "success" both show the
+                    // failure box.
                     if (response.IsSuccessStatusCode)
                     {
                         // A body that is not valid JSON throws here and ends in the catch below.
@@ -160,9 +160,14 @@ namespace GalviRex.ViewModels
                             MessageBox.Show("Login failed. Please check your username and password.");
                         }
                     }
+                    else
+                    {
+                        MessageBox.Show("Login failed. Please check your username and password.");
+                    }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    MessageBox.Show($"Login failed: {ex.Message}");
                 }
             }
         }

@@ -34,7 +34,7 @@ namespace GalviRex.ViewModels
 
         private void OnPositionReceived(string account, Position newPosition)
         {
-            string uniqueDateTimeIdentifier = $"{newPosition.FinInstr}_{account}_{DateTime.Now.Ticks}";
+            string uniqueDateTimeIdentifier = $"{newPosition.FinInstr}_{account}";
             // An ObservableCollection bound to a WPF view may only change on the dispatcher
             // thread. Invoke blocks the calling thread until the update finishes.
             Application.Current.Dispatcher.Invoke(() =>

@@ -198,7 +198,7 @@ namespace GalviRex.ViewModels
         private void ConnectToTws()
         {
             // Ignores repeated clicks while a connect is pending. The flag is cleared in
-            // OnTwsConnected and in the catch below.
+            // OnTwsConnected, in OnTwsConnectionError and in the catch below.
             if (_isConnecting)
                 return;
 
@@ -251,6 +251,7 @@ namespace GalviRex.ViewModels
         {
             Application.Current.Dispatcher.Invoke(() =>
             {
+                _isConnecting = false;
                 // Keeps the fixed prefix that UpdateTwsStatusIndicator matches to show red.
                 TwsConnectionStatus = $"Failed to connect to TWS: {errorMsg}";
             });

@@ -39,9 +39,9 @@ namespace GalviRex.ViewModels
             {
                 _twsService.Connect();
             }
-            _twsService.RequestExecutions();
             _twsService.TransactionReceived += OnTransactionReceived;
             _twsService.CommissionReportReceived += OnCommissionReportReceived;
+            _twsService.RequestExecutions();
         }
 
         /// <summary>
@@ -52,8 +52,10 @@ namespace GalviRex.ViewModels
         {
             // Assuming LastTradeDateOrContractMonth is in format "yyyyMMdd" and Strike is in format "price"
             string root = transaction.Symbol;
-            // Requires LastTradeDateOrContractMonth to have at least 8 characters; a shorter or
-            // null value throws. Characters 2 to 7 of "yyyyMMdd" give "yyMMdd".
+            // A contract with no "yyyyMMdd" date, such as a stock, has no option code: its symbol is
+            // shown. Characters 2 to 7 of "yyyyMMdd" give "yyMMdd".
+            if ((transaction.LastTradeDateOrContractMonth?.Length ?? 0) < 8)
+                return root;
             string expiration = transaction.LastTradeDateOrContractMonth.Substring(2, 6); // yyMMdd
             // Any Right value other than "C" is written as "P".
             string contractType = transaction.Right == "C" ? "C" : "P";
@@ -66,7 +68,7 @@ namespace GalviRex.ViewModels
 
         private void OnTransactionReceived(Transaction transaction)
         {
-            string uniqueDateTimeIdentifier = $"{transaction.OrderId}_{transaction.ExecId}_{DateTime.Now.Ticks}";
+            string uniqueDateTimeIdentifier = $"{transaction.OrderId}_{transaction.ExecId}";
             // Runs on the dispatcher because Transactions is bound to the view.
             Application.Current.Dispatcher.Invoke(() =>
             {

@@ -34,11 +34,10 @@ namespace GalviRex.ViewModels
         {
             try
             {
-                // The success text is set as soon as Connect returns without throwing; it does not
-                // wait for a connection event.
+                // Connect reports a refused connection through an event, not an exception, so the
+                // status is read from IsConnected once Connect returns.
                 _twsService.Connect();
-                // Update StatusMessage after successful connection
-                StatusMessage = "Connected to TWS!";
+                StatusMessage = _twsService.IsConnected ? "Connected to TWS!" : "Failed to connect to TWS";
             }
             catch (Exception ex)
             {
