@@ -34,12 +34,12 @@ namespace GalviRex.ViewModels
 
         private void OnPositionReceived(string account, Position newPosition)
         {
-            string uniqueDateTimeIdentifier = $"{newPosition.FinInstr}_{account}";
+            string uniqueIdentifier = $"{newPosition.FinInstr}_{account}";
             // An ObservableCollection bound to a WPF view may only change on the dispatcher
             // thread. Invoke blocks the calling thread until the update finishes.
             Application.Current.Dispatcher.Invoke(() =>
             {
-                if (_positionsDictionary.TryGetValue(uniqueDateTimeIdentifier, out var existingPosition))
+                if (_positionsDictionary.TryGetValue(uniqueIdentifier, out var existingPosition))
                 {
                     // Update the existing position
                     existingPosition.Pos = newPosition.Pos;
@@ -52,7 +52,7 @@ namespace GalviRex.ViewModels
                 {
                     // Add the new position
                     OpenPositions.Add(newPosition);
-                    _positionsDictionary[uniqueDateTimeIdentifier] = newPosition;
+                    _positionsDictionary[uniqueIdentifier] = newPosition;
 
                 }
             });

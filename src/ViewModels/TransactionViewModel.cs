@@ -68,11 +68,11 @@ namespace GalviRex.ViewModels
 
         private void OnTransactionReceived(Transaction transaction)
         {
-            string uniqueDateTimeIdentifier = $"{transaction.OrderId}_{transaction.ExecId}";
+            string uniqueIdentifier = $"{transaction.OrderId}_{transaction.ExecId}";
             // Runs on the dispatcher because Transactions is bound to the view.
             Application.Current.Dispatcher.Invoke(() =>
             {
-                if (_transactionsDictionary.TryGetValue(uniqueDateTimeIdentifier, out var existingTransaction))
+                if (_transactionsDictionary.TryGetValue(uniqueIdentifier, out var existingTransaction))
                 {
                     // Update the existing transaction
                     existingTransaction.Price = transaction.Price;
@@ -82,7 +82,7 @@ namespace GalviRex.ViewModels
                     // The ticker code is computed once, when the transaction is first added.
                     transaction.TickerCode = GetOptionTickerCode(transaction);     
                     Transactions.Add(transaction);
-                    _transactionsDictionary[uniqueDateTimeIdentifier] = transaction;
+                    _transactionsDictionary[uniqueIdentifier] = transaction;
                 }
             });
         }
