@@ -139,12 +139,12 @@ namespace GalviRex.ViewModels
                         {
                             // Convert.ToInt32 accepts tenantId whether it arrives as a JSON number
                             // or as a numeric string.
-                            var tenant_id = Convert.ToInt32(jsonObj.tenantId);
+                            var tenantId = Convert.ToInt32(jsonObj.tenantId);
                             var token = jsonObj.token.ToString();
 
                             // Store these before navigating. ApiService reads the token from
                             // UserService when it is constructed.
-                            UserService.SetCurrentTenantId(tenant_id);
+                            UserService.SetCurrentTenantId(tenantId);
                             UserService.SetCurrentToken(token);
 
                             // MessageBox.Show blocks until it is dismissed, so navigation happens
