@@ -108,18 +108,14 @@ namespace GalviRex.ViewModels
         /// </summary>
         private async void NavigateToPostLogin()
         {
-            // The field values are copied into locals before the first await, so edits to the
-            // bound fields afterwards do not change this request.
-            var username = Username;
-            var password = Password;
             var loginUrl = "http://127.0.0.1:8000/api/login";
 
             // Newtonsoft serializes these member names as the JSON keys, so renaming them changes
             // the request body the backend receives.
             var loginData = new
             {
-                username = username,
-                password = password
+                username = Username,
+                password = Password
             };
 
             using (HttpClient client = new HttpClient())
